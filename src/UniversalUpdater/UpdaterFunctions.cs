@@ -58,6 +58,7 @@ namespace UniversalUpdater
                     _CurrentVersion = new Version(sr.ReadLine());
                     _AppWebPage = sr.ReadLine();
                     _DownloadLink = sr.ReadLine();
+                    sr.Close();
                 }
                 else
                 {
@@ -101,7 +102,7 @@ namespace UniversalUpdater
                 }
 
                 //Pobierz info o pliku
-                webClient.OpenRead(DownloadLink);
+                webClient.OpenRead(DownloadLink).Close();
                 fileName = new ContentDisposition(
                     webClient.ResponseHeaders["content-disposition"]).FileName;
 
