@@ -31,7 +31,6 @@ namespace UniversalUpdater
             this.Controls.Add(this.updateButton);
             this.Controls.Add(this.cancelButton);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "EasyUpdate";
             this.Load += new System.EventHandler(this.UpdaterForm_Load);

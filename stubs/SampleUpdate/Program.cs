@@ -1,15 +1,11 @@
-// Stand-in for a product's installer, the file that the sample update info offers:
-// it records that it ran in a file beside itself, and says so.
-using System;
-using System.IO;
-using System.Reflection;
-
+// Stand-in for a product's installer, the file that the sample update offers:
+// it writes <its own path>.started and says so.
 static class Program
 {
     static void Main()
     {
-        string mark = Assembly.GetEntryAssembly().Location + ".started";
-        File.WriteAllText(mark, DateTime.Now.ToString());
-        Console.WriteLine("Sample update started: " + mark);
+        string mark = System.Reflection.Assembly.GetEntryAssembly().Location + ".started";
+        System.IO.File.WriteAllText(mark, System.DateTime.Now.ToString());
+        System.Console.WriteLine("Sample update started: " + mark);
     }
 }

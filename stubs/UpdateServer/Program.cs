@@ -43,7 +43,14 @@ namespace UpdateServer
                 response.AddHeader("Content-Disposition", "attachment; filename=" + name);
                 byte[] data = File.ReadAllBytes(path);
                 response.ContentLength64 = data.Length;
-                response.OutputStream.Write(data, 0, data.Length);
+                try
+                {
+                    response.OutputStream.Write(data, 0, data.Length);
+                }
+                catch (IOException)
+                {
+                    // the client hung up early: the updater's check reads the headers only
+                }
             }
         }
     }

@@ -13,6 +13,7 @@ namespace EasyUpdate.Tests
     public class UpdaterTests
     {
         const string Site = "http://127.0.0.1:8766/";
+        const string CancelSite = "http://127.0.0.1:8767/";
         static readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
         static readonly string WebPage = Path.Combine(Folder, "SampleUpdate.exe");
         static readonly string Started = Path.GetTempPath() + "SampleUpdate.exe.started";
@@ -21,11 +22,13 @@ namespace EasyUpdate.Tests
         {
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SampleUpdate.exe"), WebPage);
             File.WriteAllText(Path.Combine(Folder, "update.txt"), "2.0\n" + WebPage + "\n" + Site + "SampleUpdate.exe");
-            File.Copy(WebPage, Path.Combine(Folder, "Cancel.exe"));
-            File.WriteAllText(Path.Combine(Folder, "cancel.txt"), "2.0\n" + WebPage + "\n" + Site + "Cancel.exe");
+            // large, so that its download still runs when Cancel comes; served apart, so that it holds up no other test
+            File.WriteAllBytes(Path.Combine(Folder, "Cancel.exe"), File.ReadAllBytes(WebPage).Concat(new byte[20000000]).ToArray());
+            File.WriteAllText(Path.Combine(Folder, "cancel.txt"), "2.0\n" + WebPage + "\n" + CancelSite + "Cancel.exe");
             File.WriteAllText(Path.Combine(Folder, "update.xml"), "<U><ProductName>Sample</ProductName><CurrentVersion>2.0</CurrentVersion>"
                 + "<AppWebPage>" + WebPage + "</AppWebPage><DownloadLink>" + Site + "SampleUpdate.exe</DownloadLink></U>");
             UpdateServer.Program.Start(8766, Folder);
+            UpdateServer.Program.Start(8767, Folder);
         }
 
         // Runs the program as a user starts it, in a new folder holding the settings file if one is given.
@@ -53,9 +56,9 @@ namespace EasyUpdate.Tests
             return text;
         }
 
-        static UpdaterForm Show(string info)
+        static UpdaterForm Show(string url)
         {
-            UpdaterForm form = new UpdaterForm(new Version("1.0"), Site + info, false, false);
+            UpdaterForm form = new UpdaterForm(new Version("1.0"), url, false, false);
             form.Show();
             return form;
         }
@@ -70,13 +73,13 @@ namespace EasyUpdate.Tests
         }
 
         [Fact]
-        public void StartsWithArgumentsAndReadsPlainText()
+        public void StartsWithArguments()
         {
-            Assert.Equal("\nInstalled version: 1.0\nCurrent version: 2.0|True", Run(null, null, "1.0", Site + "update.txt", "s"));
+            Assert.Equal("Sample\nInstalled version: 1.0\nCurrent version: 2.0|True", Run(null, null, "1.0", Site + "update.xml", "s", "xml"));
         }
 
         [Fact]
-        public void StartsWithUuIniAndReadsXml()
+        public void StartsWithUuIni()
         {
             Assert.Equal("Sample\nInstalled version: 1.0\nCurrent version: 2.0|True", Run("uu.ini", "1.0\n" + Site + "update.xml\nXML"));
         }
@@ -85,7 +88,7 @@ namespace EasyUpdate.Tests
         public void StartsWithUuXmlAndSaysUpToDate()
         {
             Assert.Equal("Installed version 2.0 is up to date.|False", Run("uu.xml", "<S><InstalledVersion>2.0</InstalledVersion>"
-                + "<AppUpdateUrl>" + Site + "update.txt</AppUpdateUrl><IsXML>false</IsXML></S>"));
+                + "<AppUpdateUrl>" + Site + "update.xml</AppUpdateUrl><IsXML>true</IsXML></S>"));
         }
 
         [Fact]
@@ -98,7 +101,7 @@ namespace EasyUpdate.Tests
         public void ShowsServerErrorsAndEnds()
         {
             Assert.Equal("Cannot contact update server.", Run(null, null, "1.0", "http://127.0.0.1:1/update.txt"));
-            Assert.Equal("Cannot contact update server.", Run(null, null, "1.0", Site + "update.xml"));
+            Assert.Equal("Cannot contact update server.", Run(null, null, "1.0", Site + "update.txt", "xml"));
         }
 
         [Fact]
@@ -112,10 +115,10 @@ namespace EasyUpdate.Tests
         public void UpdateDownloadsAndStartsTheFile()
         {
             File.Delete(Started);
-            UpdaterForm form = Show("update.txt");
+            UpdaterForm form = Show(Site + "update.txt");
             form.updateButton.PerformClick();
             Pump(20, () => form.IsDisposed && File.Exists(Started));
-            Assert.True(File.Exists(Started));
+            Assert.True(form.IsDisposed && File.Exists(Started));
             Assert.Equal(100, form.DownloadProgress.Value);
             Assert.Equal("100%", form.Text);
         }
@@ -125,7 +128,7 @@ namespace EasyUpdate.Tests
         {
             string started = Path.GetTempPath() + "Cancel.exe.started";
             File.Delete(started);
-            UpdaterForm form = Show("cancel.txt");
+            UpdaterForm form = Show(CancelSite + "cancel.txt");
             form.updateButton.PerformClick();
             form.cancelButton.PerformClick();
             Pump(3, () => false);
@@ -136,7 +139,7 @@ namespace EasyUpdate.Tests
         [Fact]
         public void WebPageLinkOpensTheWebPage()
         {
-            UpdaterForm form = Show("update.txt");
+            UpdaterForm form = Show(Site + "update.txt");
             typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(form.webPageLink, new object[] { new LinkLabelLinkClickedEventArgs(form.webPageLink.Links[0]) });
             Pump(20, () => File.Exists(WebPage + ".started"));
