@@ -35,6 +35,7 @@ namespace UpdateServer
             string path = Path.Combine(folder, name);
             using (HttpListenerResponse response = context.Response)
             {
+                response.KeepAlive = false;
                 if (!File.Exists(path))
                 {
                     response.StatusCode = 404;
