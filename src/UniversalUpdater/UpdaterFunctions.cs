@@ -132,7 +132,7 @@ namespace UniversalUpdater
 
         private void webClient_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
-            if (!e.Cancelled)
+            if (!e.Cancelled && e.Error == null)
             {
                 // Wykonaj plik
                 Process.Start(tempPath + fileName);
