@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Mime;
-using System.Windows.Forms;
 using System.ComponentModel;
 using System.Xml;
 
