@@ -73,7 +73,6 @@ namespace UniversalUpdater
                                     break;
                             }
                         }
-                        reader.Close();
                     }
                 }
                 else

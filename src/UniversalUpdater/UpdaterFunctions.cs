@@ -96,7 +96,6 @@ namespace UniversalUpdater
                                     break;
                             }
                         }
-                        reader.Close();
                     }
                 }
 
